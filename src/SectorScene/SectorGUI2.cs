@@ -1,20 +1,14 @@
 using System;
 using System.Collections.Generic;
-using Pathfinding.Serialization.JsonFx;
-using ProBuilder2.Common;
 using RestSharp.Contrib;
-using RSG;
 using SimpleJSON;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using Object = System.Object;
 using Random = UnityEngine.Random;
 using MaterialUI;
 using System.Collections;
 using TMPro;
-using DG.Tweening;
-using UnityEngine.SceneManagement;
 using EasyMobile;
 
 namespace SectorScene
@@ -377,20 +371,20 @@ namespace SectorScene
                 }
                 try
                 {
-                    if (ES2.Exists("news2settings.gal?tag=starNames"))
+                    if (ES2.Exists("s2settings.gal?tag=starNames"))
                     {
                         starNamesSwitch.GetComponentInChildren<Toggle>().isOn =
-                            ES2.Load<bool>("news2settings.gal?tag=starNames");
+                            ES2.Load<bool>("s2settings.gal?tag=starNames");
                     }
-                    if (ES2.Exists("news2settings.gal?tag=grid"))
+                    if (ES2.Exists("s2settings.gal?tag=grid"))
                     {
                         gridSwitch.GetComponentInChildren<Toggle>().isOn =
-                            ES2.Load<bool>("news2settings.gal?tag=grid");
+                            ES2.Load<bool>("s2settings.gal?tag=grid");
                     }
-                    if (ES2.Exists("news2settings.gal?tag=secTrans"))
+                    if (ES2.Exists("s2settings.gal?tag=secTrans"))
                     {
                         sectorTransitionsSwitch.GetComponentInChildren<Toggle>().isOn =
-                            ES2.Load<bool>("news2settings.gal?tag=secTrans");
+                            ES2.Load<bool>("s2settings.gal?tag=secTrans");
                     }
                 }
                 catch (Exception e)
