@@ -25,12 +25,6 @@ public class Scene : IDisposable
 
 	public Scene()
 	{
-		Advertising.bannerShowing = null;
-		Advertising.adsRemoved = false;
-		InAppPurchasing.ownedProducts.Clear();
-		Application.quit = false;
-		Debug.lines.Clear();
-
 		ssec = new GameObject("SectorSelector").AddComponent<selectSector>();
 		generateSector secGen = ssec.gameObject.AddComponent<generateSector>();
 		gui = new GameObject("GUI").AddComponent<SectorGUI2>();
@@ -65,6 +59,7 @@ public class Scene : IDisposable
 		}
 
 		Set(gui, "starNamesSwitch", Switch("StarNamesSwitch", "Star names", "Switch", true, gui.toggleStarNames));
+		Set(secGen, "starNamesSwitch", Get(gui, "starNamesSwitch"));
 		Set(gui, "gridSwitch", Switch("GridSwitch", "Grid", "Switch", true, gui.toggleGrid));
 		Set(gui, "sectorTransitionsSwitch", Switch("SectorTransitionsSwitch", "Sector transitions", "Switch", true, gui.toggleSectorTransitions));
 		gui.starSystemSwitch = Switch("StarSystemSwitch", "Star systems", "Switch", true, () => gui.toggleCategories(0));

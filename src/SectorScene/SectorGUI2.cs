@@ -464,6 +464,8 @@ namespace SectorScene
             }
             else
             {
+                // The strings are saved too, as loadInfo reads them back at the next start.
+                saveInfo();
                 getLanguages();
             }
         }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace SectorScene
 {
@@ -10,15 +11,16 @@ namespace SectorScene
 		public int starCounter = 0;
 		[SerializeField] private selectSector ssec;
 		[SerializeField] private SectorGUI2 guiScript;
+		[SerializeField] private GameObject starNamesSwitch;
 		private List<GameObject> starObjects = new List<GameObject>();
 
 		/// <summary>
 		/// Each object gets a collider so that taps hit it, and its name label as the first child of
-		/// its first child. New labels keep the shown or hidden state of the old ones.
+		/// its first child. The labels show as the star names switch says.
 		/// </summary>
 		public void generateStars()
 		{
-			bool showNames = ssec.starNames.Count == 0 || ssec.starNames[0].gameObject.activeSelf;
+			bool showNames = starNamesSwitch.GetComponentInChildren<Toggle>().isOn;
 			StartCoroutine(guiScript.DoDestroyObjects(starObjects));
 			starObjects = new List<GameObject>();
 			ssec.starNames.Clear();

@@ -300,10 +300,15 @@ namespace UnityEngine
 			return GameObject.all.Where(o => o.activeInHierarchy).SelectMany(o => o.Components.OfType<MonoBehaviour>()).Where(b => b.enabled).ToList();
 		}
 
+		public static int frameCount;
+
 		public static void Frame(float deltaTime = 1f / 30f)
 		{
+			frameCount++;
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
+			// Coroutines started during this frame first resume in the next one.
+			List<Coroutine> running = coroutines.ToList();
 			foreach (MonoBehaviour behaviour in Active().Where(b => !b.awoken))
 			{
 				behaviour.awoken = true;
@@ -319,7 +324,7 @@ namespace UnityEngine
 			{
 				Call(behaviour, "Update");
 			}
-			foreach (Coroutine coroutine in coroutines.ToList())
+			foreach (Coroutine coroutine in running)
 			{
 				if (Ready(coroutine.waitingFor))
 				{
@@ -380,7 +385,7 @@ namespace UnityEngine
 		{
 			return wait == null
 				|| (wait is WaitForSeconds seconds && Time.time >= seconds.until)
-				|| (wait is WWW www && www.isDone)
+				|| (wait is WWW www && www.isDone && frameCount > www.startFrame + 1)
 				|| (wait is Coroutine coroutine && coroutine.done);
 		}
 

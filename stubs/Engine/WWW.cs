@@ -23,6 +23,8 @@ namespace UnityEngine
 	{
 		private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		internal readonly Task task;
+		/// <summary>As over a network, a download is in at the earliest two frames after it was asked for.</summary>
+		internal readonly int startFrame = EngineLoop.frameCount;
 		public string text = string.Empty;
 		public string error;
 
