@@ -262,6 +262,9 @@ public class Scene : IDisposable
 			case "key":
 				Input.keysDown.Add(Enum.Parse<KeyCode>(argument));
 				break;
+			case "pause":
+				EngineLoop.Pause(argument == "on");
+				break;
 			case "rotate":
 				Input.deviceOrientation = Enum.Parse<DeviceOrientation>(argument);
 				break;

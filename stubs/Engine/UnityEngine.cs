@@ -335,6 +335,15 @@ namespace UnityEngine
 			Input.keysDown.Clear();
 		}
 
+		/// <summary>The app goes to the background or comes back.</summary>
+		public static void Pause(bool paused)
+		{
+			foreach (MonoBehaviour behaviour in Active())
+			{
+				Call(behaviour, "OnApplicationPause", paused);
+			}
+		}
+
 		/// <summary>Runs frames until no coroutine waits for a download any more.</summary>
 		public static void Settle()
 		{
