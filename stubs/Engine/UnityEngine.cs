@@ -278,7 +278,7 @@ namespace UnityEngine
 		private static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-		public static void Call(MonoBehaviour behaviour, string method, params object[] args)
+		private static void Call(MonoBehaviour behaviour, string method, params object[] args)
 		{
 			var key = (behaviour.GetType(), method);
 			if (!methods.TryGetValue(key, out MethodInfo info))
@@ -474,11 +474,6 @@ namespace UnityEngine
 		public static float Dot(Vector3 a, Vector3 b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z;
-		}
-
-		public override string ToString()
-		{
-			return "(" + x + ", " + y + ", " + z + ")";
 		}
 	}
 
