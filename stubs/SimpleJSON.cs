@@ -73,16 +73,6 @@ namespace SimpleJSON
 			get { return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float value) ? value : 0; }
 		}
 
-		public override string ToString()
-		{
-			return Value;
-		}
-
-		public string ToString(string format)
-		{
-			return AsFloat.ToString(format);
-		}
-
 		public static implicit operator string(JSONNode node)
 		{
 			return node.Value;

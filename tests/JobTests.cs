@@ -170,7 +170,12 @@ public class JobTests : SceneTest
 		scene.Run("pick 1");
 		Assert.Equal("Star names", Find("StarNamesSwitch").GetComponentInChildren<Text>().text);
 		Assert.Equal("\nRate this app\n", Find("RateText").GetComponent<Text>().text);
+		Assert.Equal("Sector (0, 0, 0) - 5 Stars", scene.ssec.uiLabel.text);
+		Assert.Equal("sector", ES2.LoadList<string>("s2settings.gal?tag=miscStrings")[0]);
 		Assert.False(ES2.Exists("s2settings.gal?tag=savedTranslations"));
+
+		scene.Run("pick 0");
+		Assert.Equal("Sektor (0, 0, 0) - 5 Sterne", scene.ssec.uiLabel.text);
 	}
 
 	[Fact]

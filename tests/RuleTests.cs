@@ -16,8 +16,9 @@ public class RuleTests : SceneTest
 		Assert.True(Logged("Toast: No internet connection.\n The languages could not be loaded."));
 		Assert.True(Logged("No Internet Connection"));
 		Assert.Empty(scene.ssec.starNames);
+		scene.gui.toastMessages[1] = "No internet connection";
 		scene.Run("click purchaseItem");
-		Assert.True(Logged("Toast: No internet connection.\n Please try again."));
+		Assert.True(Logged("Toast: No internet connection"));
 		Assert.False(Logged("Remove ads has failed."));
 	}
 

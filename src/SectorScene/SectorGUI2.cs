@@ -91,6 +91,8 @@ namespace SectorScene
         public List<String> miscStrings = new List<String>();
         [SerializeField]
         public List<String> toastMessages = new List<String>();
+        // The scene's English strings, put back when the user returns to English.
+        private List<String> englishMiscStrings, englishToastMessages;
         public bool sectorTransitions=true;
 
         public ScreenView singleScreenViewScript;
@@ -240,6 +242,8 @@ namespace SectorScene
 
         void Start()
         {
+            englishMiscStrings = new List<String>(miscStrings);
+            englishToastMessages = new List<String>(toastMessages);
             if (!ES2.Exists("s2settings.gal?tag=adf"))
             {
                 Advertising.ShowBannerAd(BannerAdPosition.Top);
@@ -475,7 +479,7 @@ namespace SectorScene
             progressBar.SetActive(false);
             refreshButton.SetActive(true);
             errorMessage = errorMessage.Replace(".", ".\n");
-            errorMessage = errorMessage.Substring(0, errorMessage.LastIndexOf(".") + 1);
+            errorMessage = errorMessage.Contains(".") ? errorMessage.Substring(0, errorMessage.LastIndexOf(".") + 1) : errorMessage;
             ToastManager.Show(errorMessage, (Transform)null);
         }
 
@@ -708,6 +712,9 @@ namespace SectorScene
                             if (language == "en")
                             {
                                 ES2.Delete("s2settings.gal?tag=savedTranslations");
+                                savedTranslations.Clear();
+                                miscStrings = new List<String>(englishMiscStrings);
+                                toastMessages = new List<String>(englishToastMessages);
                                 englishPageButtonSingle.SetActive(false);
                                 foreach (AllTranslations translation in allTranslations)
                                 {

@@ -125,6 +125,7 @@ public class TouchCamera_Sector : LeanCameraDollySmooth
 		}
 		catch (System.NullReferenceException nre)
 		{
+			guiScript.ToastMessage(guiScript.toastMessages[7]);
 			Debug.Log("Cannot parse JSON");
 		}
 	}
@@ -303,11 +304,9 @@ public class TouchCamera_Sector : LeanCameraDollySmooth
 						}
 						// A final word of 1–2 characters is cut off before the lookup. For
 						// example, "Gliese 667 C" has length 12 and its last space is at 10; 12−10
-						// = 2 ≤ 3, so "Gliese 667" is requested. When there is no space,
-						// LastIndexOf is −1, so the difference is length+1. That is at least 3
-						// only when the name is 1 or 2 characters long, and then Substring gets −1
-						// and throws.
-						int whitespaceThresholdIndex = currentTouchedStructure.Length - currentTouchedStructure.LastIndexOf(" ") <= 3 ? currentTouchedStructure.LastIndexOf(" ") : currentTouchedStructure.Length;
+						// = 2 ≤ 3, so "Gliese 667" is requested. A name with no space is kept
+						// whole.
+						int whitespaceThresholdIndex = currentTouchedStructure.LastIndexOf(" ") >= 0 && currentTouchedStructure.Length - currentTouchedStructure.LastIndexOf(" ") <= 3 ? currentTouchedStructure.LastIndexOf(" ") : currentTouchedStructure.Length;
 						StartCoroutine(WWW_GetWikiPageLanguages(currentTouchedStructure.Substring(0, whitespaceThresholdIndex), false));
 						
 					}
@@ -345,7 +344,7 @@ public class TouchCamera_Sector : LeanCameraDollySmooth
 		{
 			currentTouchedStructure = currentTouchedStructure.Replace("Gl", "Gliese");
 		}
-		int whitespaceThresholdIndex = currentTouchedStructure.Length - currentTouchedStructure.LastIndexOf(" ") <= 3 ? currentTouchedStructure.LastIndexOf(" ") : currentTouchedStructure.Length;
+		int whitespaceThresholdIndex = currentTouchedStructure.LastIndexOf(" ") >= 0 && currentTouchedStructure.Length - currentTouchedStructure.LastIndexOf(" ") <= 3 ? currentTouchedStructure.LastIndexOf(" ") : currentTouchedStructure.Length;
 		StartCoroutine(WWW_GetWikiPageLanguages(currentTouchedStructure.Substring(0, whitespaceThresholdIndex), false));
 	}
 
@@ -457,7 +456,7 @@ public class TouchCamera_Sector : LeanCameraDollySmooth
 			panelRadius.SetActive(true);
 			// An empty OBJECTS[0].TYPE marks a plain star. A "Black Hole" type takes the other
 			// branch. Any other type skips both branches and leaves the previous panel text.
-			if (N[0]["OBJECTS"][0]["TYPE"].ToString().Length <= 0)
+			if (N[0]["OBJECTS"][0]["TYPE"].Value.Length <= 0)
 			{
 
 				string catalogues = string.Empty;
@@ -515,7 +514,7 @@ public class TouchCamera_Sector : LeanCameraDollySmooth
 				if (N[0]["TEMP"].AsFloat != 0)
 				{
 					infoPanelDBText.GetComponent<Text>().text +=
-						"\n" + guiScript.FirstLetterToUpper(guiScript.miscStrings[13]) + ": " + N[0]["TEMP"].ToString("F4") + " " + guiScript.FirstLetterToUpper(guiScript.miscStrings[14]) + "\n";
+						"\n" + guiScript.FirstLetterToUpper(guiScript.miscStrings[13]) + ": " + N[0]["TEMP"].AsFloat.ToString("F4") + " " + guiScript.FirstLetterToUpper(guiScript.miscStrings[14]) + "\n";
 				}
 				if (N[0]["BMV"].Value != null && N[0]["BMV"].Value + string.Empty != string.Empty)
 				{
@@ -523,7 +522,7 @@ public class TouchCamera_Sector : LeanCameraDollySmooth
 				}
 				if (N[0]["ABSMAG"].AsFloat != 0 && N[0]["ABSMAG"] + string.Empty != string.Empty)
 				{
-					infoPanelDBText.GetComponent<Text>().text += guiScript.FirstLetterToUpper(guiScript.miscStrings[15]) + ": " + N[0]["ABSMAG"].ToString("F4") + "\n";
+					infoPanelDBText.GetComponent<Text>().text += guiScript.FirstLetterToUpper(guiScript.miscStrings[15]) + ": " + N[0]["ABSMAG"].AsFloat.ToString("F4") + "\n";
 				}
 				if (N[0]["RV"].Value != null && N[0]["RV"].Value + string.Empty != string.Empty)
 				{
