@@ -16,12 +16,12 @@ public class JobTests : SceneTest
 	{
 		Assert.Equal("en", ES2.Load<string>("s2settings.gal?tag=language"));
 		Assert.True(ES2.Load<bool>("s2settings.gal?tag=grid"));
-		Assert.Equal(new[] { "German", "English" }, scene.gui.languageDD.options.Select(option => option.text));
+		Assert.Equal(new[] { "German", "English", "French" }, scene.gui.languageDD.options.Select(option => option.text));
 		Assert.True(Advertising.bannerShowing);
 		Assert.DoesNotContain(Debug.lines, line => line.StartsWith("Toast:"));
 
 		Restart();
-		Assert.Equal(new[] { "German", "English" }, scene.gui.languageDD.options.Select(option => option.text));
+		Assert.Equal(new[] { "German", "English", "French" }, scene.gui.languageDD.options.Select(option => option.text));
 		scene.Run("wait 69");
 		Assert.DoesNotContain(Debug.lines, line => line.StartsWith("Rating dialog"));
 		scene.Run("wait 2");
@@ -165,7 +165,7 @@ public class JobTests : SceneTest
 		Assert.Equal("Sektor (0, 0, 0) - 5 Sterne", scene.ssec.uiLabel.text);
 		Assert.Equal("de", ES2.Load<string>("s2settings.gal?tag=language"));
 		Assert.Contains(ES2.LoadList<SaveTranslations>("s2settings.gal?tag=savedTranslations"), saved => saved.TRANSLATION == "Gitter");
-		Assert.Equal(new[] { "Deutsch", "Englisch" }, scene.gui.languageDD.options.Select(option => option.text));
+		Assert.Equal(new[] { "Deutsch", "Englisch", "Französisch" }, scene.gui.languageDD.options.Select(option => option.text));
 
 		scene.Run("pick 1");
 		Assert.Equal("Star names", Find("StarNamesSwitch").GetComponentInChildren<Text>().text);
@@ -176,6 +176,8 @@ public class JobTests : SceneTest
 
 		scene.Run("pick 0");
 		Assert.Equal("Sektor (0, 0, 0) - 5 Sterne", scene.ssec.uiLabel.text);
+		scene.Run("pick 2");
+		Assert.Equal("Sector (0, 0, 0) - 5 Stars", scene.ssec.uiLabel.text);
 	}
 
 	[Fact]

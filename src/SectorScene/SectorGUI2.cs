@@ -91,7 +91,7 @@ namespace SectorScene
         public List<String> miscStrings = new List<String>();
         [SerializeField]
         public List<String> toastMessages = new List<String>();
-        // The scene's English strings, put back when the user returns to English.
+        // The scene's English strings, from which each language change starts.
         private List<String> englishMiscStrings, englishToastMessages;
         public bool sectorTransitions=true;
 
@@ -709,12 +709,12 @@ namespace SectorScene
                             language = languageDDList[i].LANGUAGE;
                             ES2.Save(language, "s2settings.gal?tag=language");
                             StartCoroutine(WWW_GetGoogleLanguages(language));
+                            savedTranslations.Clear();
+                            miscStrings = new List<String>(englishMiscStrings);
+                            toastMessages = new List<String>(englishToastMessages);
                             if (language == "en")
                             {
                                 ES2.Delete("s2settings.gal?tag=savedTranslations");
-                                savedTranslations.Clear();
-                                miscStrings = new List<String>(englishMiscStrings);
-                                toastMessages = new List<String>(englishToastMessages);
                                 englishPageButtonSingle.SetActive(false);
                                 foreach (AllTranslations translation in allTranslations)
                                 {
