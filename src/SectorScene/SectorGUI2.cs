@@ -129,8 +129,7 @@ namespace SectorScene
 
         private void InitLandscapeSupport()
         {
-            bool autoLandscape = false;
-            autoLandscape = AndroidRotationLockUtil.AllowAutorotation();
+            bool autoLandscape = AndroidRotationLockUtil.AllowAutorotation();
             Screen.autorotateToPortrait = true;
             Screen.autorotateToPortraitUpsideDown = autoLandscape;
             Screen.autorotateToLandscapeLeft = autoLandscape;
@@ -480,7 +479,7 @@ namespace SectorScene
             refreshButton.SetActive(true);
             errorMessage = errorMessage.Replace(".", ".\n");
             errorMessage = errorMessage.Contains(".") ? errorMessage.Substring(0, errorMessage.LastIndexOf(".") + 1) : errorMessage;
-            ToastManager.Show(errorMessage, (Transform)null);
+            ToastManager.Show(errorMessage, null);
         }
 
         private IEnumerator WWW_PostGoogleTranslation(string target)

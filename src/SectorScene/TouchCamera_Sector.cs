@@ -211,7 +211,6 @@ public class TouchCamera_Sector : LeanCameraDollySmooth
 		{
 			var ray = finger.GetRay();
 			RaycastHit hit;
-			hit = new RaycastHit();
 
 			if (Physics.Raycast(ray, out hit, Mathf.Infinity, LayerMask))
 			{
@@ -434,8 +433,7 @@ public class TouchCamera_Sector : LeanCameraDollySmooth
 	/// database functions
 	public IEnumerator GetObjectInfo(StarInfo star, string url)
 	{
-		WWW hs_post;
-		hs_post = null;
+		WWW hs_post = null;
 
 		try
 		{
