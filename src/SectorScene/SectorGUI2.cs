@@ -543,52 +543,52 @@ namespace SectorScene
 
             try
             {
-                var Ads = JSON.Parse(hs_post.text);
+                var N = JSON.Parse(hs_post.text);
                 foreach (AllTranslations translation in allTranslations)
                 {
-                    for (int j = 0; j < Ads.Count; j++)
+                    for (int j = 0; j < N.Count; j++)
                     {
-                        if (translation.ENGLISH_TEXT.ToLower() == HttpUtility.HtmlDecode(Ads[j]["english"].Value).ToLower())
+                        if (translation.ENGLISH_TEXT.ToLower() == HttpUtility.HtmlDecode(N[j]["english"].Value).ToLower())
                         {
                             if (translation.GO_TYPE == "Switch")
                             {
                                 translation.GO.GetComponentInChildren<MaterialSwitch>().toggleOnLabel = 
-                                    FirstLetterToUpper(Ads[j]["translatedText"].Value);
+                                    FirstLetterToUpper(N[j]["translatedText"].Value);
                                 translation.GO.GetComponentInChildren<MaterialSwitch>().toggleOffLabel =
-                                    FirstLetterToUpper(Ads[j]["translatedText"].Value);
+                                    FirstLetterToUpper(N[j]["translatedText"].Value);
                                 translation.GO.GetComponentInChildren<Text>().text = 
-                                    FirstLetterToUpper(Ads[j]["translatedText"].Value);
+                                    FirstLetterToUpper(N[j]["translatedText"].Value);
                             }
                             else if (translation.GO_TYPE == "Checkbox")
                             {
                                 translation.GO.GetComponentInChildren<MaterialCheckbox>().toggleOnLabel =
-                                    FirstLetterToUpper(Ads[j]["translatedText"].Value);
+                                    FirstLetterToUpper(N[j]["translatedText"].Value);
                                 translation.GO.GetComponentInChildren<MaterialCheckbox>().toggleOffLabel =
-                                    FirstLetterToUpper(Ads[j]["translatedText"].Value);
+                                    FirstLetterToUpper(N[j]["translatedText"].Value);
                                 translation.GO.GetComponentInChildren<Text>().text =
-                                    FirstLetterToUpper(Ads[j]["translatedText"].Value);
+                                    FirstLetterToUpper(N[j]["translatedText"].Value);
                             }
                             else if (translation.GO_TYPE == "Text")
                             {
                                 if (translation.GO.name == "RateText")
                                 {
                                     translation.GO.GetComponent<Text>().text = "\n" +
-                                        FirstLetterToUpper(Ads[j]["translatedText"].Value) + "\n";
+                                        FirstLetterToUpper(N[j]["translatedText"].Value) + "\n";
                                 }
                                 else
                                 {
                                     translation.GO.GetComponent<Text>().text =
-                                        FirstLetterToUpper(Ads[j]["translatedText"].Value);
+                                        FirstLetterToUpper(N[j]["translatedText"].Value);
                                 }
                             }
                         }
                     }
                 }
                 savedTranslations.Clear();
-                for (int i = 0; i < Ads.Count; i++)
+                for (int i = 0; i < N.Count; i++)
                 {
-                    savedTranslations.Add(new SaveTranslations(Ads[i]["english"].Value,
-                        FirstLetterToUpper(Ads[i]["translatedText"].Value)));
+                    savedTranslations.Add(new SaveTranslations(N[i]["english"].Value,
+                        FirstLetterToUpper(N[i]["translatedText"].Value)));
                 }
                 for (int i = 0; i < toastMessages.Count; i++)
                 {
@@ -654,21 +654,21 @@ namespace SectorScene
 
             try
             {
-                var Ads = JSON.Parse(hs_post.text);
+                var N = JSON.Parse(hs_post.text);
 
                 languageDDList.Clear();
                 languageDD.ClearData();
-                for (int i = 0; i < Ads["data"]["languages"].Count; i++)
+                for (int i = 0; i < N["data"]["languages"].Count; i++)
                 {
                     languageDDList.Add(new GoogleLanguages(
-                        Ads["data"]["languages"][i]["name"].Value,
-                        Ads["data"]["languages"][i]["language"].Value));
-                    if (language == Ads["data"]["languages"][i]["name"].Value)
+                        N["data"]["languages"][i]["name"].Value,
+                        N["data"]["languages"][i]["language"].Value));
+                    if (language == N["data"]["languages"][i]["name"].Value)
                     {
-                        languageDD.name = Ads["data"]["languages"][i]["name"].Value;
+                        languageDD.name = N["data"]["languages"][i]["name"].Value;
                     }
                     OptionData data = new OptionData();
-                    data.text = Ads["data"]["languages"][i]["name"].Value;
+                    data.text = N["data"]["languages"][i]["name"].Value;
                     languageDD.AddData(data);
                 }
                 ES2.Save(languageDDList, "s2settings.gal?tag=languageList");
