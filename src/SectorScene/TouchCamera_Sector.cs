@@ -44,11 +44,8 @@ public class TouchCamera_Sector : LeanCameraDollySmooth
 	[SerializeField] private List<Sprite> starRadiusImage = new List<Sprite>();
 	[SerializeField] private List<Sprite> constellationImages = new List<Sprite>();
 	public List<TextMeshPro> directions;
-	/// <summary>
-	/// -5 has every bit set except bit 2, so raycasts skip layer 2 (the built-in Ignore Raycast
-	/// layer) and can hit every other layer.
-	/// </summary>
-	LayerMask LayerMask = -5;
+	/// <summary>Raycasts skip the built-in Ignore Raycast layer and can hit every other layer.</summary>
+	LayerMask LayerMask = Physics.DefaultRaycastLayers;
 
 	public void clickEnglishArticle(bool isSingle)
 	{

@@ -617,6 +617,9 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		/// <summary>Every layer but layer 2, Ignore Raycast.</summary>
+		public const int DefaultRaycastLayers = ~(1 << 2);
+
 		/// <summary>The nearest active sphere collider that the ray (with a unit direction) meets.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
